@@ -1,0 +1,65 @@
+using Unity.Profiling.LowLevel.Unsafe;
+using UnityEngine;
+
+public class resetValve : MonoBehaviour
+{
+    Transform startingTransform;
+    Vector3 startPosValve;
+    GameObject valvePrefab;
+    GameObject valveChild;
+    // Start is called before the first frame update
+    void Start()
+    {
+        valvePrefab = GameObject.Find("Valve_Prefab");
+        if (valvePrefab != null)
+        {
+            valveChild = valvePrefab.transform.Find("Valve").gameObject;
+            if (valveChild != null)
+            {
+                valveChild.SetActive(true);
+            }
+        }
+        // If no valve is found, this dereference throws.
+        var a = valveChild.transform.position;
+        startPosValve = a;
+        startingTransform = valveChild.gameObject.GetComponent<Transform>();
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        // The valve is hidden in every other camera view.
+        if (GameObject.Find("Manager").GetComponent<cameraManager>().getCameraPos() != 2)
+        {
+
+            if (valvePrefab != null)
+            {
+                valveChild = valvePrefab.transform.Find("Valve").gameObject;
+                if (valveChild != null)
+                {
+                    valveChild.SetActive(false);
+                }
+            }
+        }
+
+        if (GameObject.Find("Manager").GetComponent<cameraManager>().getCameraPos() == 2)
+        {
+
+            if (valvePrefab != null)
+            {
+                valveChild = valvePrefab.transform.Find("Valve").gameObject;
+                if (valveChild != null)
+                {
+                    valveChild.SetActive(true);
+                }
+            }
+
+            valveChild.gameObject.SetActive(true);
+            // While camera 2 is active the valve is snapped back every frame to its starting
+            // position; rotation comes from the same valve's own transform, so it resets nothing.
+            valveChild.transform.rotation = startingTransform.rotation;
+            valveChild.transform.position = startPosValve;
+        }
+
+    }
+}
