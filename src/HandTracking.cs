@@ -9,7 +9,7 @@ using System.Globalization;
 /// </summary>
 public class HandTracking : MonoBehaviour
 {
-    public UDPReceive udpReceive;
+    public UDPReceiveTrain udpReceive;
     public GameObject[] handPoints;
     Vector3 handCenter;
     float centerX = 0;
