@@ -168,6 +168,8 @@ public static class Scenes
         Text<TextMeshProUGUI>(userID, "Text");
         Text<TextMeshProUGUI>(userID, "gesture");
         Panel(canvas.transform, "popupMap");
+        if (!game)
+            Text<TextMeshProUGUI>(Make("infoTraining", canvas.transform).transform, "Text");
         GameObject score = Make("canvasScore", canvas.transform);
         TMP_Text num = Text<TextMeshProUGUI>(score.transform, "num");
         object[] images = { "eggsImage", Make("eggsImage", score.transform), "milkImage", Make("milkImage", score.transform),
