@@ -156,8 +156,9 @@ public static class Scenes
     // - cherries (camera at 15, 28, 15): game slot (19.2, 32.9, 21.69) at (326, 327, 200), training
     //   cherry (20.76, 34.5, 22.35) at (373, 375, 220), the basket (17, 34, 22) at (260, 360, 210);
     // - map (camera at 822, 45, -312, looking along +x): the thumb's x and y give the car's world
-    //   -z and y, z = -312 - (px/30 - 6.67) and y = 45 + py/30 - 6: the road's start (-317, 49)
-    //   at (350, 300), then every 2 along -z (60 px right) to the end (-325, 49) at (590, 300).
+    //   -z and y, z = -312 - (px/30 - 6.67) and y = 45 + py/30 - 6: the road's start (-317, 49),
+    //   where the car waits, at (350, 300), then every 2 along -z (60 px right) to the end
+    //   (-325, 49) at (590, 300).
     static void Task(bool game)
     {
         var (manager, points, cameras) = Hand(game ? typeof(grabObject) : typeof(grabObjectTrain), new float[] {
@@ -203,7 +204,7 @@ public static class Scenes
         Set(valve.AddComponent(update), "handPoints", points);
         Make("freccia", cameras[2].transform, 2, 2, 6);
 
-        GameObject car = Make("pickup_red", null, 836, 49, -313);
+        GameObject car = Make("pickup_red", null, 836, 49, -317);
         Box(car, 0.5f, false, true);
         GameObject map = Make("Map", null, 836, 45, -320);
         map.AddComponent<LineRenderer>();

@@ -100,11 +100,12 @@ public static class Game
             Engine.Frame();
     }
 
-    // Moves a hand of the given shape from one centre to another in steps of at most 6 px.
+    // Moves a hand of the given shape from one centre to another in steps of at most 6 px, and lets
+    // what follows the hand catch up.
     public static void Move(float[] from, float[] to, float length, float angle = 90, float gap = 90)
     {
         int steps = (int)Math.Ceiling(Enumerable.Range(0, 3).Max(i => Math.Abs(to[i] - from[i])) / 6) + 1;
         for (int s = 1; s <= steps; s++)
-            Hand(Packet(from[0] + (to[0] - from[0]) * s / steps, from[1] + (to[1] - from[1]) * s / steps, from[2] + (to[2] - from[2]) * s / steps, length, angle, gap));
+            Hand(Packet(from[0] + (to[0] - from[0]) * s / steps, from[1] + (to[1] - from[1]) * s / steps, from[2] + (to[2] - from[2]) * s / steps, length, angle, gap), s < steps ? 1 : 2);
     }
 }
