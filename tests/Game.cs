@@ -91,10 +91,10 @@ public static class Game
         byte[] bytes = Encoding.UTF8.GetBytes(packet);
         for (int tries = 0; (string)receiver.GetType().GetField("data").GetValue(receiver) != packet; tries++)
         {
-            if (tries == 500)
+            if (tries == 5000)
                 throw new TimeoutException("the receiver got no packet");
             udp.Send(bytes, bytes.Length, "127.0.0.1", 8080);
-            Thread.Sleep(10);
+            Thread.Sleep(1);
         }
         for (int i = 0; i < frames; i++)
             Engine.Frame();
