@@ -21,11 +21,15 @@ public class TrainingTests
     [Fact]
     public void EggsAreCarriedIntoTheBasketReleasedAndRespawned()
     {
-        OpenStep(1, Game.Packet(260, 300, 228, 30));
+        OpenStep(1, Game.Packet(260, 400, 228, 120));
         GameObject egg = GameObject.Find("eggDefault(Clone)");
         Assert.Equal(new Vector3(-203, 2, -212.4f).ToString(), egg.transform.position.ToString());
 
-        Game.Move(At(260, 300, 228), At(260, 240, 228), 30);
+        Game.Move(At(260, 400, 228), At(260, 240, 228), 120);
+        Game.Move(At(260, 240, 228), At(260, 400, 228), 120);
+        Assert.Equal(new Vector3(-203, 2, -212.4f).ToString(), egg.transform.position.ToString());
+
+        Game.Move(At(260, 400, 228), At(260, 240, 228), 30);
         Game.Move(At(260, 240, 228), At(305, 270, 120), 30);
         Assert.True(egg == null);
         Assert.Equal("obj", GameObject.Find("Manager").GetComponent<AudioSource>().clip.name);
