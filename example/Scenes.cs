@@ -78,7 +78,7 @@ public static class Scenes
     static void MainMenu()
     {
         GameObject canvas = Make("CanvasMenu");
-        Set(canvas.AddComponent<ChangeSceneWithButton>(), "scoreSound", new AudioClip());
+        canvas.AddComponent<ChangeSceneWithButton>();
         canvas.AddComponent<startPythonScript>();
         Panel(canvas.transform, "popup");
         foreach (string button in new[] { "Calibration", "Training", "Exergame", "QuitGame" })
