@@ -96,7 +96,7 @@ public static class Scenes
         GameObject main = Make("Main Camera");
         main.tag = "MainCamera";
         GameObject[] points = Enumerable.Range(0, 22).Select(i => Make(i < 21 ? $"Point ({i})" : "handCenter", main.transform)).ToArray();
-        foreach (GameObject point in points.Where(p => grab != null))
+        foreach (GameObject point in grab == null ? new GameObject[0] : points)
         {
             point.AddComponent(grab);
             Box(point, 0.5f, true, false);
@@ -118,8 +118,8 @@ public static class Scenes
         return (manager, points, cameras);
     }
 
-    // The camera manager's cameras and one video triple (RawImage, player object, VideoPlayer) under
-    // the given prefix, with the clips.
+    // The camera manager's fields: its cameras, a video triple (RawImage, player object, VideoPlayer)
+    // for each name suffix, and the clips.
     static object[] CameraFields(CinemachineVirtualCamera[] cameras, Transform canvas, params string[] videos)
     {
         var fields = cameras.SelectMany((c, i) => new object[] { "virtualCam_" + cameraNames[i], c }).ToList();
