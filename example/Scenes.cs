@@ -194,6 +194,9 @@ public static class Scenes
         Box(eggChest, 2, true, false);
         Box(cherryChest, 2, true, false);
 
+        // Made before the valve, so that its snap back to the starting pose comes before the
+        // hand turns the valve in each frame.
+        GameObject reset = Make("resetValve");
         GameObject bottles = Make("BigBottleEmpty", null, 100, 8, 104);
         Make("BigBottleHalf", bottles.transform).SetActive(false);
         Make("BigBottleFull", bottles.transform).SetActive(false);
@@ -241,7 +244,7 @@ public static class Scenes
                 Make($"cherryCestino ({i})", cherryChest.transform, 0, 0, 0);
             }
             Set(Make("Spawner").AddComponent<spawnerObject>(), "existingEggObject", egg, "existingCherryObject", cherry);
-            Make("resetValve").AddComponent<resetValve>();
+            reset.AddComponent<resetValve>();
             Set(manager.AddComponent<cameraManager>(), CameraFields(cameras, canvas.transform, "").Concat(images).Concat(new object[] {
                 "numMax", Text<TextMeshProUGUI>(score.transform, "numMax"), "numOrder", order[0], "orderEgg", order[1],
                 "orderMilk", order[2], "orderCherry", order[3], "canvasScore", score }).ToArray());
@@ -257,7 +260,7 @@ public static class Scenes
             eggChest.AddComponent<basketCounterTrain>();
             cherryChest.AddComponent<basketCounterTrain>();
             Set(Make("Spawner").AddComponent<spawnerObjectTrain>(), "existingEggObject", egg, "eggChest", eggChest, "existingCherryObject", cherry);
-            Make("resetValve").AddComponent<resetValveTrain>();
+            reset.AddComponent<resetValveTrain>();
             Set(manager.AddComponent<cameraManagerTraining>(), CameraFields(cameras, canvas.transform, "", "Open", "PS", "Tap", "TapCont")
                 .Concat(images).Concat(new object[] { "num", num }).ToArray());
             Set(manager.AddComponent<HandTrackingTrain>(), "handPoints", points, "udpReceive", manager.AddComponent<UDPReceiveTrain>());

@@ -102,6 +102,9 @@ public class HandTracking : MonoBehaviour
         if (handDetected && handIsActive)
         {
             gesture = GameObject.Find("Manager").GetComponent<gestureRecognizer>().getGesture();
+            // The index base's depth (point 5) is taken before the loop, so points 0 to 4 use
+            // this frame's value too.
+            posIndex.z = (float)Math.Round(float.Parse(strArray[17], CultureInfo.InvariantCulture), 2) / scaling + offsetz;
 
             for (int i = 0; i < 21; i++)
             {
@@ -146,7 +149,7 @@ public class HandTracking : MonoBehaviour
                     }
 
                     float offsetz = startingPos - posIndex.z;
-                    z -= offsetz;
+                    z += offsetz;
                 }
 
                 handPoints[i].SetActive(true);

@@ -146,7 +146,7 @@ public class HandTrackingTrain : MonoBehaviour
 
 					var diff = zValue1 - posIndex.z;
 
-					z_bar = z_bar - diff;
+					z_bar = z_bar + diff;
 				}
 
 				handPoints[i].SetActive(true);

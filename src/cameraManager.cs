@@ -65,6 +65,7 @@ public class cameraManager : MonoBehaviour{
     private bool isDelivered, delivered, isActiveSwitchTask;
     private string timestampEgg, timestampMilk, timestampCherry, timestampMap, timestampEnd, ID, gesture;
     private GameObject userID, textGesture;
+    private Coroutine handPause;
 
     /// <summary>
     /// Throws if the calibration file is missing or unreadable, because ReadAllText and the Manager
@@ -167,7 +168,10 @@ public class cameraManager : MonoBehaviour{
               textGest.text = "Gesture: " + gesture + "°";
         }
        
+        // Space moves on at once; a switch still pending from a finished task is dropped, so the
+        // step after it is not skipped.
         if(Input.GetKeyDown(KeyCode.Space)){
+            CancelInvoke("SwitchCamera");
             SwitchCamera();
         }
         // In each task step, the basket flag is cleared at once so the score sound and popup fire
@@ -219,8 +223,10 @@ public class cameraManager : MonoBehaviour{
         if(nomeScenaAttuale == "Exergame"){
             cameraPos = cameraPos +1;
             // Hand input and the landmark lines are hidden for two seconds after each change so
-            // that a gesture still held from the last step does not act in the new one.
-            StartCoroutine(DisableHandDetectionForTime(2f));
+            // that a gesture still held from the last step does not act in the new one; the pause
+            // of an earlier change is dropped, so the latest one lasts its two seconds.
+            if (handPause != null) StopCoroutine(handPause);
+            handPause = StartCoroutine(DisableHandDetectionForTime(2f));
             // After the map step, position 6 wraps to 0 and resets the map and the egg and cherry
             // baskets for the next order.
             if (cameraPos == 6){
@@ -376,10 +382,6 @@ public class cameraManager : MonoBehaviour{
         return currentTaskTime;
     }
 
-    /// <summary>
-    /// This coroutine is restarted on every switch, so switches less than two seconds apart can
-    /// turn hand input back on earlier than two seconds after the latest one.
-    /// </summary>
     private System.Collections.IEnumerator DisableHandDetectionForTime(float duration)
     {
         GameObject.Find("Manager").GetComponent<HandTracking>().setHandIsActive(false);

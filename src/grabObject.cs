@@ -85,7 +85,8 @@ public class grabObject : MonoBehaviour
     }
     public void OnTriggerExit(Collider other) {
         Light objectLight = other.gameObject.GetComponent<Light>();
-         objectLight.enabled = false;
+        if (objectLight != null)
+            objectLight.enabled = false;
     }
 
     /// <summary>

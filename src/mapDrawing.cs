@@ -88,8 +88,8 @@ public class mapDrawing : MonoBehaviour
             car.SetActive(true);
             car.transform.position = new Vector3(newX, thumbY, thumbZ);
 
-            // prevPos begins as its default zero vector, so this branch runs only if prevPos has
-            // been set to the start point.
+            // resertMap sets prevPos to the start point, so the first tap after it only seeds the
+            // line.
             if (prevPos == drawStartingPos)
             {
                 prevPos = thumbPoint.transform.position;
@@ -114,18 +114,18 @@ public class mapDrawing : MonoBehaviour
 
                 linePositions.Add(averageBuff);
 
-                lineRenderer.positionCount = linePositions.Count;
-
-                for (int i = 0; i < linePositions.Count; i++)
-                {
-                    lineRenderer.SetPosition(i, linePositions[i]);
-                }
-
                 // Only the newest 15 points are kept so the trail fades behind the car.
                 while (linePositions.Count > 15)
                 {
                     linePositions.RemoveAt(0);
                     lineRenderer.positionCount = linePositions.Count;
+                }
+
+                lineRenderer.positionCount = linePositions.Count;
+
+                for (int i = 0; i < linePositions.Count; i++)
+                {
+                    lineRenderer.SetPosition(i, linePositions[i]);
                 }
 
                 prevPos = thumbPoint.transform.position;
@@ -271,7 +271,7 @@ public class mapDrawing : MonoBehaviour
     }
 
     /// <summary>
-    /// The line is cleared but the buffer contents and isDelivered persist.
+    /// The line, the averaging buffer and the previous point are cleared; isDelivered persists.
     /// </summary>
     public void resertMap()
     {
@@ -284,6 +284,8 @@ public class mapDrawing : MonoBehaviour
         street3 = false;
         finishPos = false;
         bufferCount = 0;
+        buffer.Clear();
+        prevPos = drawStartingPos;
         linePositions.Clear();
         car.transform.position = carStartingPosition;
         car.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePosition;

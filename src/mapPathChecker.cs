@@ -46,8 +46,8 @@ public class mapPathChecker : MonoBehaviour
     }
 
     /// <summary>
-    /// Entries count only on camera 5, but exits always count, so leaving the road in another view
-    /// can make the count negative.
+    /// Entries and exits count only on camera 5, so moving the car back to the start in another
+    /// view leaves the count alone.
     /// </summary>
     public void OnTriggerEnter(Collider other)
     {
@@ -59,7 +59,7 @@ public class mapPathChecker : MonoBehaviour
 
     public void OnTriggerExit(Collider other)
     {
-        if (other.gameObject.name == "pickup_red")
+        if (other.gameObject.name == "pickup_red" && cameraPos == 5)
         {
             GameObject.Find("Map").GetComponent<mapDrawing>().decreaseTriggerCount();
             if(GameObject.Find("Map").GetComponent<mapDrawing>().getTriggerCounter() < 0)

@@ -21,7 +21,9 @@ public class playAudio : MonoBehaviour
             backgroundAudio.Stop();
             scoreAudio.Play();
         }
-        else
+        // The background starts again only once the score sound has ended, and is not restarted
+        // while it plays.
+        else if (!scoreAudio.isPlaying && !backgroundAudio.isPlaying)
         {
             backgroundAudio.Play();
             scoreAudio.Stop();

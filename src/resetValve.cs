@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class resetValve : MonoBehaviour
 {
-    Transform startingTransform;
+    Quaternion startingRotation;
     Vector3 startPosValve;
     GameObject valvePrefab;
     GameObject valveChild;
@@ -22,7 +22,7 @@ public class resetValve : MonoBehaviour
         // If no valve is found, this dereference throws.
         var a = valveChild.transform.position;
         startPosValve = a;
-        startingTransform = valveChild.gameObject.GetComponent<Transform>();
+        startingRotation = valveChild.transform.rotation;
     }
 
     // Update is called once per frame
@@ -56,8 +56,8 @@ public class resetValve : MonoBehaviour
 
             valveChild.gameObject.SetActive(true);
             // While camera 2 is active the valve is snapped back every frame to its starting
-            // position; rotation comes from the same valve's own transform, so it resets nothing.
-            valveChild.transform.rotation = startingTransform.rotation;
+            // position and rotation.
+            valveChild.transform.rotation = startingRotation;
             valveChild.transform.position = startPosValve;
         }
 

@@ -39,6 +39,7 @@ public class respawnEgg : MonoBehaviour
                 {
                     Destroy(this.gameObject);
                     GameObject.Find("Spawner").GetComponent<spawnerObject>().decreaseEggCount();                    
+                    return;
                 }
             }
             else                             //Left hand
@@ -53,13 +54,13 @@ public class respawnEgg : MonoBehaviour
                     {
                         Destroy(this.gameObject);
                         GameObject.Find("Spawner").GetComponent<spawnerObject>().decreaseEggCount();
+                        return;
                     }
                 }
             }
 
             // An egg dropped once released after a grab counts as an error; an out-of-area egg
-            // destroyed above skips this check in that frame, though Destroy delays removal so
-            // both may run.
+            // destroyed above skips this check.
             if (hasBeenGrabbed && this.gameObject.transform.position.y < 2.1)
             {
                 GameObject.Find("Spawner").GetComponent<spawnerObject>().decreaseEggCount();

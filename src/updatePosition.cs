@@ -190,12 +190,13 @@ public class updatePosition : MonoBehaviour
             float PSsx = PSSxThr;
 
             // Tilting above PSDxThr fills and tilting below PSSxThr empties; between the two
-            // nothing happens. frameCounter resets only when a fill or empty completes, so frames
-            // from separate tilts add up.
+            // nothing happens. frameCounter counts only frames that can fill an empty bottle or
+            // empty a full one, and resets when either completes, so separate tilts the same way
+            // add up.
             if (anglePS > PSdx)
             {
                 //timer versamento
-                frameCounter++;
+                if (!bottleFilled) frameCounter++;
                 if (frameCounter >= frameThr && !bottleFilled)
                 {
                     //Quando la bottiglia è completamente piena, rendi visibile solo la bottiglia piena.
@@ -225,7 +226,7 @@ public class updatePosition : MonoBehaviour
             else if (anglePS < PSsx)
             {
                 //gestione timer
-                frameCounter++;
+                if (bottleFilled) frameCounter++;
                 //se bottiglia era piena e fatura 30 frame, svuota
                 if (frameCounter >= frameThr && bottleFilled)
                 {

@@ -148,7 +148,11 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopCoroutine(Coroutine routine) => routine.stopped = true;
+
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
+
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -207,6 +211,7 @@ namespace UnityEngine
 
     public class Coroutine
     {
+        internal bool stopped;
     }
 
     public class WaitForSeconds

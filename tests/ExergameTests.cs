@@ -50,6 +50,7 @@ public class ExergameTests
         Assert.Equal("10", Game.Screen("virtualCam_start/List/orderEgg"));
 
         Game.Do("space", "wait 2.1");
+        Assert.True(GameObject.Find("Music").GetComponent<AudioSource>().isPlaying);
         Game.Hand(Game.Packet(170, 270, 150, 30), 70);
         Game.Move(At(170, 270, 150), At(301, 300, 210), 30);
         Game.Move(At(301, 300, 210), At(301, 240, 210), 30);
@@ -83,6 +84,8 @@ public class ExergameTests
         Game.Move(At(477.5f, 300, 0), At(597.5f, 300, 0), 30, 90, 15);
 
         Assert.StartsWith("Ordine consegnato!!", Game.Screen("Canvas/popup/Text"));
+        Game.Do("wait 0.1");
+        Assert.Equal(0, GameObject.Find("Map").GetComponent<mapDrawing>().getOutOfRoadCount());
         Assert.Equal("2", Game.Screen("virtualCam_start/List/numOrder"));
         string board = "virtualCam_start/TabellaRiepilogo/";
         Assert.Equal("1", Game.Screen(board + "OrderTabella/Riepilogo/numOrderRiepilogo"));
@@ -118,6 +121,57 @@ public class ExergameTests
         Assert.Equal(1, (int)order["egg"]["UovaPrese"]);
         Assert.Equal(6, (int)order["punteggioOttenuto"]);
         Assert.False(File.Exists(Path.Combine(folder, "Report_1.json")));
+    }
+
+    [Fact]
+    public void SpaceInTheWaitAfterATaskMovesOnOneStep()
+    {
+        OpenGame();
+        Game.Do("space", "wait 2.1");
+        GameObject.Find("eggChest").GetComponent<basketCounter>().setSwitchTask(true);
+        Game.Do("wait 1", "space", "wait 2.1");
+
+        Assert.Equal(2, GameObject.Find("Manager").GetComponent<cameraManager>().getCameraPos());
+    }
+
+    [Fact]
+    public void AnEggDroppedOutsideTheAreaFreesOneSlot()
+    {
+        OpenGame();
+        Game.Do("space", "wait 2.1");
+        Game.Hand(Game.Packet(170, 270, 150, 30), 70);
+        Game.Move(At(170, 270, 150), At(301, 300, 210), 30);
+        Game.Move(At(301, 300, 210), At(301, 240, 210), 30);
+        Game.Move(At(301, 240, 210), At(480, 240, 210), 30);
+        Game.Hand(Game.Packet(480, 240, 210, 120));
+        Game.Hand(Game.Packet(480, 240, 270, 120), 40);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Egg").Length - 1);
+
+        // The second slot's egg is carried off: with both slots counted, none is added for it.
+        Game.Move(At(480, 240, 270), At(380, 300, 120), 30);
+        Game.Move(At(380, 300, 120), At(380, 240, 120), 30);
+        Game.Move(At(380, 240, 120), At(380, 300, 120), 30);
+        Game.Hand(Game.Packet(380, 300, 120, 30), 40);
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Egg").Length - 1);
+    }
+
+    [Fact]
+    public void TheHandLeavesTheValveWhichTurnsBackToItsStart()
+    {
+        OpenGame();
+        Game.Do("space", "space", "wait 2.1");
+        Transform valve = GameObject.Find("Valve").transform;
+
+        string log = Game.Log(() =>
+        {
+            Game.Hand(Game.Packet(350, 330, 210, 120, 150.5f), 5);
+            Assert.False(valve.localRotation == Quaternion.identity);
+            Game.Hand(Game.Packet(350, 330, 210, 120, 90), 2);
+            Game.Hand(Game.Packet(150, 150, 210, 120, 90), 2);
+        });
+
+        Assert.True(valve.localRotation == Quaternion.identity);
+        Assert.DoesNotContain("NullReferenceException", log);
     }
 
     [Theory]

@@ -43,6 +43,23 @@ public static class Game
             Program.Execute(line);
     }
 
+    // What the game logs (Debug.Log, and the exceptions the engine catches) while the action runs.
+    public static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     public static string Scene => SceneManager.GetActiveScene().name;
 
     public static string Screen(string path) => Program.Screen().FirstOrDefault(p => p.path == path).text;

@@ -31,5 +31,10 @@ public class HandTests
         Game.Do("space", "wait 0.1");
         Transform point = GameObject.Find("Main Camera").transform.Find("Point (0)");
         Assert.True(point.position == new Vector3(-205, 0, -215) + point.localPosition);
+
+        // On the map a tapping hand is moved in depth so that the index base lies at the car's.
+        Game.Do("space", "space", "space", "space", "wait 2.1");
+        Game.Hand(Game.Packet(357.5f, 300, 60, 30, 90, 15), 3);
+        Assert.Equal(GameObject.Find("pickup_red").transform.localPosition.z, GameObject.Find("Point (5)").transform.localPosition.z, 3);
     }
 }
