@@ -37,6 +37,7 @@ public class ChangeSceneWithButton : MonoBehaviour
 
     private Transform popup;
     private TMP_Text popupText;
+    private Coroutine hidePopup;
 
     //gesitico audio----------------
     public AudioClip scoreSound;
@@ -286,8 +287,8 @@ public class ChangeSceneWithButton : MonoBehaviour
             audioSource.clip = audioCalibr;
 
             audioSource.Play();
-            // "calibr" and "car" are stopped after 1 s and 10 s; an older pending stop can also
-            // cut off a sound started later.
+            // "calibr" and "car" are stopped after 1 s and 10 s, unless another sound has been
+            // started since.
             StartCoroutine(StopScoreSoundAfterDelay(1f));
         }
 
@@ -353,9 +354,10 @@ public class ChangeSceneWithButton : MonoBehaviour
                     popupImage.color = customKhaki;
                 }
 
-                // Each call starts its own hide timer, so an earlier timer can hide a newer popup
-                // early.
-                StartCoroutine(HidePopupAfterDelay(popupObject, delay));
+                // Each call starts its own hide timer and drops the earlier one, so a newer popup
+                // stays its whole delay.
+                if (hidePopup != null) StopCoroutine(hidePopup);
+                hidePopup = StartCoroutine(HidePopupAfterDelay(popupObject, delay));
             }
             else
             {
@@ -381,8 +383,9 @@ public class ChangeSceneWithButton : MonoBehaviour
 
     IEnumerator StopScoreSoundAfterDelay(float delay)
     {
+        AudioClip clip = audioSource.clip;
         yield return new WaitForSeconds(delay);
-        if (audioSource != null)
+        if (audioSource != null && audioSource.clip == clip)
         {
             audioSource.Stop();
         }
@@ -425,7 +428,7 @@ public class ChangeSceneWithButton : MonoBehaviour
 
         catch (Exception ex)
         {
-            Console.WriteLine($"Errore getValue calibration: {ex.Message}");
+            Debug.LogError($"Errore getValue calibration: {ex.Message}");
 
         }
 
@@ -493,7 +496,7 @@ public class ChangeSceneWithButton : MonoBehaviour
 
         catch (Exception ex)
         {
-            Console.WriteLine($"Errore getValue config: {ex.Message}");
+            Debug.LogError($"Errore getValue config: {ex.Message}");
 
         }
 

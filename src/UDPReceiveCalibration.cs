@@ -57,8 +57,8 @@ public class UDPReceiveCalibration : MonoBehaviour
     void OnDestroy()
     {
         // Closing unblocks Receive, and the loop then logs the exception and keeps retrying until
-        // aborted.
-        client.Close();
+        // aborted; a thread that has not bound the port yet is aborted all the same.
+        client?.Close();
 
         if (receiveThread != null && receiveThread.IsAlive)
         {

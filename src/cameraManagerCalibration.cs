@@ -125,9 +125,9 @@ public class cameraManagerCalibration : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Each press starts a new countdown coroutine; pressing again before it ends runs a second
-        // one, and each will call HandleSpaceInput and advance a step.
-        if (Input.GetKeyDown(KeyCode.Space))
+        // Each press starts a countdown coroutine that calls HandleSpaceInput and advances a step;
+        // a press while a countdown runs (isCalibrated) is ignored.
+        if (Input.GetKeyDown(KeyCode.Space) && !isCalibrated)
         {
             // Set true while the countdown runs so handCalibration records samples for the current
             // step; HandleSpaceInput sets it back to false on advancing.

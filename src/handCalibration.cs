@@ -159,9 +159,9 @@ public class handCalibration : MonoBehaviour
             // Expected layout: 63 landmark values (21 points × x,y,z), then height, width, hand
             // type, reference distance, depth as the last five fields.
             if (HasValidLandmarks(strData)
-                && float.TryParse(strData[strData.Length - 5], out float parsedHeight)
-                && float.TryParse(strData[strData.Length - 4], out float parsedWidth)
-                && float.TryParse(strData[strData.Length - 2], out float parsedRefDist)
+                && float.TryParse(strData[strData.Length - 5], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedHeight)
+                && float.TryParse(strData[strData.Length - 4], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedWidth)
+                && float.TryParse(strData[strData.Length - 2], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsedRefDist)
                 && float.TryParse(strData[strData.Length - 1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out depth))
             {
                 height = parsedHeight;
@@ -296,17 +296,16 @@ public class handCalibration : MonoBehaviour
         // lowest distances after skipping the 30 smallest.
         num = openList.Count - 2 * rangeDelete;
         int num70 = (int)(openList.Count * 0.3f);
-        // With fewer than 30 + 30% of samples the loop reads past the list and throws.
-        for (int i = rangeDelete; i < rangeDelete + num70; i++)
+        // Only more than the 60 trimmed samples are averaged.
+        for (int i = rangeDelete; i < rangeDelete + num70 && num > 0; i++)
         {
             sumf = sumf + openList[i];
         
         }
 
 
-        // Zero samples makes num -60, so the result stays nonzero and division by num70 of zero
-        // still happens.
-        if (Mathf.Min(openList.Count, num) != 0) //DIVISIONE PER ZERO
+        // 60 samples or fewer give no threshold.
+        if (Mathf.Min(openList.Count, num) > 0) //DIVISIONE PER ZERO
         {
             thrOpen = sumf / num70;
             Debug.Log("thrOpen: " + thrOpen);
@@ -332,10 +331,13 @@ public class handCalibration : MonoBehaviour
         num = PSList.Count - 2 * rangeDelete;  //dato globale inizio e fine 
         saveJsonDistance("PS");
 
-        // The first and last 30 frames in capture order are dropped before sorting; fewer than 60
-        // samples throws here.
-        PSList.RemoveRange(0, rangeDelete);
-        PSList.RemoveRange(PSList.Count - rangeDelete, rangeDelete);
+        // The first and last 30 frames in capture order are dropped before sorting, when there
+        // are more than 60.
+        if (num > 0)
+        {
+            PSList.RemoveRange(0, rangeDelete);
+            PSList.RemoveRange(PSList.Count - rangeDelete, rangeDelete);
+        }
         PSList.Sort();
 
 
@@ -356,8 +358,9 @@ public class handCalibration : MonoBehaviour
         sumfSx = sumfSx / num25;
         sumfDx = sumfDx / num25;
 
-        // When this fails the list is not cleared, so later samples add to the old ones.
-        if (Mathf.Min(PSList.Count, num) != 0)
+        // Valid only with more than 60 samples and a quarter of at least one; when this fails the
+        // list is not cleared, so later samples add to the old ones.
+        if (Mathf.Min(num, num25) > 0)
         {
             thrPSDx = sumfDx;
             thrPSSx = sumfSx;
@@ -383,17 +386,17 @@ public class handCalibration : MonoBehaviour
         float sumf = 0;
         int rangeDelete = 30;
         num = tapList.Count - 2*rangeDelete;
-        // Example: 200 samples averages sorted entries 30..129; fewer than 30 + half the samples
-        // reads past the list.
+        // Example: 200 samples averages sorted entries 30..129; only more than the 60 trimmed
+        // samples are averaged.
         int num50 = (int)(tapList.Count * 0.5f);
-        for (int i = rangeDelete; i < rangeDelete + num50; i++)
+        for (int i = rangeDelete; i < rangeDelete + num50 && num > 0; i++)
         {
             sumf = sumf + tapList[i];
 
         }
 
 
-        if (Mathf.Min(tapList.Count, num) != 0) //DIVISIONE PER ZERO
+        if (Mathf.Min(tapList.Count, num) > 0) //DIVISIONE PER ZERO
         {
             thrTap = sumf / num50;
             Debug.Log("thrTap: " + thrTap);
@@ -421,7 +424,7 @@ public class handCalibration : MonoBehaviour
 
         }
 
-        if (Mathf.Min(tapList.Count, num) != 0) //DIVISIONE PER ZERO
+        if (Mathf.Min(tapList.Count, num) > 0) //DIVISIONE PER ZERO
         {
             thrTap = sumf / (Mathf.Min(tapList.Count, num));
             Debug.Log("thrTap: " + thrTap);
@@ -491,9 +494,11 @@ public class handCalibration : MonoBehaviour
                     // Avvio del processo
                     process.Start();
 
-                    // Lettura dell'output standard
+                    // Lettura dell'output standard; the errors are read alongside, so neither pipe
+                    // fills while the other is read.
+                    var errorRead = process.StandardError.ReadToEndAsync();
                     string output = process.StandardOutput.ReadToEnd();
-                    string error = process.StandardError.ReadToEnd();
+                    string error = errorRead.Result;
 
                     // Attesa che il processo finisca
                     process.WaitForExit();

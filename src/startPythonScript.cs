@@ -36,6 +36,8 @@ public class startPythonScript : MonoBehaviour
             pythonProcess = new System.Diagnostics.Process();
             pythonProcess.StartInfo = psi;
             pythonProcess.Start();
+            // The redirected output is read and dropped, so a full pipe never stops the server.
+            pythonProcess.BeginOutputReadLine();
 
             // Chiudi il processo Python quando l'applicazione Unity termina
             Application.quitting += StopPythonProcess;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -7,19 +8,36 @@ public class CalibrationTests
 {
     static JObject Read(string folder, string name) => JObject.Parse(File.ReadAllText(Path.Combine(folder, name)));
 
+    // On a system whose decimal separator is a comma, as the packets' numbers are not.
     [Fact]
     public void CalibrationStepsSaveTheThresholdsAndReturnToTheMenu()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            CalibrateU7();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    static void CalibrateU7()
     {
         Game.Start();
         Game.SetConfig("timerCalibration", 20);
         Game.Do("type u7", "click Calibration", "wait 0.1");
         string folder = Game.Config("jsonCalibrationPath");
-        string open = Game.Packet(320, 240, 0, 120, 150, 90, "Left", 0), closed = Game.Packet(320, 240, 0, 30, 30, 15, "Left", 0);
+        // The reference distance (the field after the hand type) is fractional.
+        string open = Game.Packet(320, 240, 0, 120, 150, 90, "Left", 0).Replace(",100,", ",100.5,"), closed = Game.Packet(320, 240, 0, 30, 30, 15, "Left", 0);
         Game.Hand(open);
 
+        // A second space while the countdown runs does not start another.
         Game.Do("space");
         Assert.Equal("Calibrazione in corso\n7 secondi", Game.Screen("Canvas/popup/Text"));
-        Game.Do("wait 7.1");
+        Game.Do("wait 1", "space", "wait 7.1");
         Assert.Equal("Apertura-chiusura mano", Game.Screen("Canvas/Calibrazione/Text"));
         foreach (string step in new[] { "Rotazione mano", "Presa digitale", null })
         {
@@ -35,10 +53,44 @@ public class CalibrationTests
         Assert.Equal("true", Game.Config("isActiveCalibration"));
         JObject thresholds = Read(folder, "json_calibration.json");
         Assert.Equal("Left", (string)thresholds["handType"]);
+        Assert.Equal(100.5, (double)thresholds["refDistance"], 3);
         Assert.Equal(1.25, (double)thresholds["open"], 3);
         Assert.Equal(135, (double)thresholds["PSDx"], 2);
         Assert.Equal(45, (double)thresholds["PSSx"], 2);
         Assert.Equal(210, Read(folder, "jsonTap.json")["data"].Count());
+    }
+
+    // A step with no hand, a rotation with fewer than the 60 trimmed samples or too few left to
+    // take a quarter of, a tapping with fewer than 60: no step throws or saves NaN, and each
+    // keeps its starting threshold.
+    [Theory]
+    [InlineData(30)]
+    [InlineData(62)]
+    public void StepsWithTooFewSamplesGiveNoThreshold(int rotationSamples)
+    {
+        Game.Start();
+        Game.SetConfig("timerCalibration", 3);
+        Game.Do("type u9", "click Calibration", "wait 0.1", "space", "wait 3.1");
+        string folder = Game.Config("jsonCalibrationPath");
+        string hand = Game.Packet(320, 240, 0, 120);
+
+        string log = Game.Log(() =>
+        {
+            Game.Do("space", "wait 3.1", "space");
+            Game.Hand(hand, rotationSamples);
+            Game.Hand("[]");
+            Game.Do("wait 3", "space");
+            Game.Hand(hand, 30);
+            Game.Hand("[]");
+            Game.Do("wait 3.1");
+        });
+
+        Assert.Equal("mainMenu", Game.Scene);
+        Assert.DoesNotMatch(@"Error: \w+Exception", log);
+        JObject thresholds = Read(folder, "json_calibration.json");
+        Assert.Equal(0, (double)thresholds["open"]);
+        Assert.Equal(22.5, (double)thresholds["PSDx"]);
+        Assert.Equal(0, (double)thresholds["tap"]);
     }
 
     static float Mean(System.Collections.Generic.IEnumerable<float> values) => values.Sum() / values.Count();

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 public class MenuTests
@@ -30,6 +31,24 @@ public class MenuTests
         Assert.Equal("Training", Game.Scene);
         Assert.Equal(newest, Game.Config("jsonCalibrationPath"));
         Assert.Equal("ID: U12", Game.Screen("Canvas/userID/Text"));
+    }
+
+    // The menu starts the hand server, which may print as much as it likes.
+    [Fact]
+    public void TheHandServerIsNotStoppedByItsOwnOutput()
+    {
+        string data = Game.NewDataFolder();
+        string done = Path.Combine(data, "done");
+        File.WriteAllText(Path.Combine(data, "main.py"), $"import sys\nsys.stdout.write('x' * 1000000)\nsys.stdout.flush()\nopen(r'{done}', 'w').close()\n");
+        Program.Start();
+        Game.Do("wait 0.1");
+
+        for (int i = 0; i < 100 && !File.Exists(done); i++)
+            Thread.Sleep(100);
+        bool finished = File.Exists(done);
+        Game.Do("click QuitGame");
+
+        Assert.True(finished);
     }
 
     [Fact]
