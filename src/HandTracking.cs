@@ -66,8 +66,8 @@ public class HandTracking : MonoBehaviour
 
             // The last five fields are height, width, a z distance, a reference distance and a z
             // range; the landmarks come first as 63 values, three per point.
-            height = float.Parse(strArray[strArray.Length - 5]);
-            width = float.Parse(strArray[strArray.Length - 4]);
+            height = float.Parse(strArray[strArray.Length - 5], CultureInfo.InvariantCulture);
+            width = float.Parse(strArray[strArray.Length - 4], CultureInfo.InvariantCulture);
             var distZ = strArray[strArray.Length - 3];
             thrRefDist = float.Parse(strArray[strArray.Length - 2], CultureInfo.InvariantCulture);
             distanceMaxMinZ = float.Parse(strArray[strArray.Length - 1], CultureInfo.InvariantCulture);

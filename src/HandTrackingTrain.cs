@@ -72,10 +72,9 @@ public class HandTrackingTrain : MonoBehaviour
 			data = data.Remove(data.Length - 1, 1);
 			rescaled_landmark = data.Split(',');
 
-			// Height and width are parsed with the current culture, but the other fields use the
-			// invariant culture; on a comma-decimal locale they can read differently.
-			height = float.Parse(rescaled_landmark[rescaled_landmark.Length - 5]);
-			width = float.Parse(rescaled_landmark[rescaled_landmark.Length - 4]);
+			// Every number is parsed with the invariant culture, whatever the system's separator.
+			height = float.Parse(rescaled_landmark[rescaled_landmark.Length - 5], System.Globalization.CultureInfo.InvariantCulture);
+			width = float.Parse(rescaled_landmark[rescaled_landmark.Length - 4], System.Globalization.CultureInfo.InvariantCulture);
 			string type = rescaled_landmark[rescaled_landmark.Length - 3];
 			thrRefDist = float.Parse(rescaled_landmark[rescaled_landmark.Length - 2], System.Globalization.CultureInfo.InvariantCulture);
 			z = float.Parse(rescaled_landmark[rescaled_landmark.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
@@ -99,6 +98,8 @@ public class HandTrackingTrain : MonoBehaviour
 		if (handDetected && handIsActive)
 		{
 			gesture = GameObject.Find("Manager").GetComponent<gestureRecognizerTrain>().getGesture();
+			// Landmark 5's depth is taken before the loop, so points 0 to 4 use this frame's value.
+			posIndex.z = (float)Math.Round(float.Parse(rescaled_landmark[17], System.Globalization.CultureInfo.InvariantCulture), 2) / scaling + offsetz;
 			for (int i = 0; i < 21; i++) //manage landmarks -> do all the stuff needed
 			{
 				float x_bar = float.Parse(rescaled_landmark[i * 3], System.Globalization.CultureInfo.InvariantCulture);
@@ -125,10 +126,8 @@ public class HandTrackingTrain : MonoBehaviour
 				}
                 
 
-				// On the map step while tapping, every point from index 5 onwards is shifted in z
-				// so that landmark 5 lines up with pickup_red's z depth (0 if that object is
-				// absent). Points 0 to 4 are placed before posIndex is updated, so they use the
-				// previous value.
+				// On the map step while tapping, every point is shifted in z so that landmark 5
+				// lines up with pickup_red's z depth (0 if that object is absent).
 				if(GameObject.Find("Manager").GetComponent<cameraManagerTraining>().getCameraPos() == 5 && gesture.Contains("tap"))
 				{
 					GameObject firstObject = GameObject.Find("pickup_red");

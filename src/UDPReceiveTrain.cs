@@ -53,8 +53,8 @@ public class UDPReceiveTrain : MonoBehaviour
     void OnDestroy()
     {
         // Closing the socket makes a blocked Receive throw, which wakes the thread. The exception
-        // is caught and logged.
-        client.Close();
+        // is caught and logged. A thread that has not bound the port yet is aborted all the same.
+        client?.Close();
         if (receiveThread != null && receiveThread.IsAlive)
         {
             receiveThread.Abort();

@@ -41,6 +41,7 @@ public class cameraManagerTraining : MonoBehaviour
     private int numMilk;
     private int numCherry;
     private string nomeScenaAttuale;
+    private Coroutine handPause;
 
     private Transform popup;
     private TMP_Text popupText;
@@ -195,8 +196,9 @@ public class cameraManagerTraining : MonoBehaviour
 
                 cameraPos += 1;
                 // Hand input is suspended for 2 s on each step change so a gesture in progress
-                // does not carry over into the new task.
-                StartCoroutine(DisableHandDetectionForTime(2.0f));
+                // does not carry over into the new task; an earlier step's pause is dropped.
+                if (handPause != null) StopCoroutine(handPause);
+                handPause = StartCoroutine(DisableHandDetectionForTime(2.0f));
                 // Step 4 is skipped: 3 goes straight to 5, and 5 wraps back to 0 on the next
                 // press.
                 if (cameraPos == 4)
@@ -237,7 +239,7 @@ public class cameraManagerTraining : MonoBehaviour
                     infoText.text = "Movimenti richiesti";
 
                     // The four preview videos come back 1.9 s later, which PlayVideo rounds up to
-                    // two whole seconds.
+                    // two whole seconds, if the training is still at the start.
                     StartCoroutine(PlayVideo(1.9f));
                     videoPlayerObject.SetActive(false);
 
@@ -381,7 +383,7 @@ public class cameraManagerTraining : MonoBehaviour
             timer--;
         }
 
-        if (timer <= 0 )
+        if (timer <= 0 && cameraPos == 0)
         {
             videoPlayerObjectOpen.SetActive(true);
             videoPlayerOpen.clip = videoCase1;

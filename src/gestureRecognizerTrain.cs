@@ -124,6 +124,10 @@ public class gestureRecognizerTrain : MonoBehaviour
             }
 
         }
+        else
+        {
+            gesture = "-";
+        }
 
     }
 

@@ -121,20 +121,19 @@ public class mapDrawingTrain : MonoBehaviour
                 // The smoothed average is appended, not the raw thumb point.
                 linePositions.Add(averageBuff);
 
+                // Keeps at most 50 points, dropping the oldest first, before they are drawn.
+                while (linePositions.Count > 50)
+                {
+                    linePositions.RemoveAt(0);
+                    lineRenderer.positionCount = linePositions.Count;
+                }
+
                 lineRenderer.positionCount = linePositions.Count;
 
                 // ...and update their positions
                 for (int i = 0; i < linePositions.Count; i++)
                 {
                     lineRenderer.SetPosition(i, linePositions[i]);
-                }
-
-                // Keeps at most 50 points, dropping the oldest first. This runs after SetPosition,
-                // so the renderer shrinks but keeps the first 50 of that frame's list.
-                while (linePositions.Count > 50)
-                {
-                    linePositions.RemoveAt(0);
-                    lineRenderer.positionCount = linePositions.Count;
                 }
                 prevPos = thumbPoint.transform.position;
 
@@ -221,8 +220,7 @@ public class mapDrawingTrain : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears the route flags and the trace. isDelivered and the averaging buffer list are left as
-    /// they are.
+    /// Clears the route flags, the trace and the averaging buffer. isDelivered is left as it is.
     /// </summary>
     public void resertMap()
     {
@@ -237,6 +235,7 @@ public class mapDrawingTrain : MonoBehaviour
         finishPos = false;
 
         bufferCount = 0;
+        buffer.Clear();
 
         car.transform.position = carStartingPosition;
         linePositions.Clear();

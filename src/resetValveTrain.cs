@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class resetValveTrain : MonoBehaviour
 {
-    Transform startingTransform;
+    Quaternion startingRotation;
     Vector3 startPosValve;
     private GameObject valvePrefab;
     private GameObject valveChild;
@@ -27,9 +27,7 @@ public class resetValveTrain : MonoBehaviour
 
         Vector3 currentPosition = valveChild.transform.position;
         startPosValve = currentPosition;
-        // This holds the valve's live Transform, not a copy, so the "starting" rotation reads the
-        // current rotation.
-        startingTransform = valveChild.gameObject.GetComponent<Transform>();
+        startingRotation = valveChild.transform.rotation;
  
     }
 
@@ -59,9 +57,7 @@ public class resetValveTrain : MonoBehaviour
             }
             valveChild.gameObject.SetActive(true);
 
-            // Assigning its own rotation changes nothing, so only the position reset has an
-            // effect.
-            valveChild.transform.rotation = startingTransform.rotation;
+            valveChild.transform.rotation = startingRotation;
             valveChild.transform.position = startPosValve;
         }
     }

@@ -181,11 +181,11 @@ public class updatePositionTrain : MonoBehaviour
                 }
 
                 // Turning past PSDx fills the bottle after frameThr frames, and turning below PSSx
-                // empties it. frameCounter is never reset between directions, so frames from both
-                // sides add up.
+                // empties it. frameCounter counts only frames that can fill an empty bottle or
+                // empty a full one, so frames from the other side never add up.
                 if (anglePS > PSDxThr)
                 {
-                    frameCounter++;
+                    if (!bottleFilled) frameCounter++;
                     if (frameCounter >= frameThr && !bottleFilled)
                     {
                         bottleFilled = true;
@@ -212,7 +212,7 @@ public class updatePositionTrain : MonoBehaviour
 
                 else if (anglePS < PSSxThr)
                 {
-                    frameCounter++;
+                    if (bottleFilled) frameCounter++;
                     if (frameCounter >= frameThr && bottleFilled)
                     {
                         bottleFilled = false;

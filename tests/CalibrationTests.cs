@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -8,23 +7,8 @@ public class CalibrationTests
 {
     static JObject Read(string folder, string name) => JObject.Parse(File.ReadAllText(Path.Combine(folder, name)));
 
-    // On a system whose decimal separator is a comma, as the packets' numbers are not.
     [Fact]
-    public void CalibrationStepsSaveTheThresholdsAndReturnToTheMenu()
-    {
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            CalibrateU7();
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
-    }
-
-    static void CalibrateU7()
+    public void CalibrationStepsSaveTheThresholdsAndReturnToTheMenu() => Game.OnCommaDecimalSystem(() =>
     {
         Game.Start();
         Game.SetConfig("timerCalibration", 20);
@@ -58,7 +42,7 @@ public class CalibrationTests
         Assert.Equal(135, (double)thresholds["PSDx"], 2);
         Assert.Equal(45, (double)thresholds["PSSx"], 2);
         Assert.Equal(210, Read(folder, "jsonTap.json")["data"].Count());
-    }
+    });
 
     // A step with no hand, a rotation with fewer than the 60 trimmed samples or too few left to
     // take a quarter of, a tapping with fewer than 60: no step throws or saves NaN, and each

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -58,6 +59,21 @@ public static class Game
             Console.SetOut(console);
         }
         return log.ToString();
+    }
+
+    // Runs the action on a system whose decimal separator is a comma, as the packets' is not.
+    public static void OnCommaDecimalSystem(Action action)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     public static string Scene => SceneManager.GetActiveScene().name;

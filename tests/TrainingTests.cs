@@ -61,15 +61,29 @@ public class TrainingTests
         Transform valve = GameObject.Find("Valve").transform;
         Transform arrow = GameObject.Find("virtualCam_milk/freccia").transform;
 
-        Game.Hand(Game.Packet(350, 330, 210, 120, 150.5f), 31);
+        Game.Hand(Game.Packet(350, 330, 210, 120, 150.5f), 61);
         Assert.Equal("Gesture: 150°", Game.Screen("Canvas/userID/gesture"));
         Assert.True(valve.localRotation == Quaternion.Euler(60.5f, -90, 90));
         Assert.True(arrow.rotation == Quaternion.Euler(-90, 90, 0));
 
-        Game.Hand(Game.Packet(350, 330, 210, 120, 30.5f), 31);
+        // Frames turned on after the fill do not shorten the emptying.
+        Game.Hand(Game.Packet(350, 330, 210, 120, 30.5f), 5);
+        Assert.False(arrow.gameObject.activeSelf);
+        Game.Hand(Game.Packet(350, 330, 210, 120, 30.5f), 26);
         Assert.True(valve.localRotation == Quaternion.Euler(-59.5f, -90, 90));
         Assert.True(arrow.rotation == Quaternion.Euler(-90, 90, 180));
+
+        Game.Hand(Game.Packet(350, 330, 210, 120, 90), 2);
+        Assert.True(valve.localRotation == Quaternion.identity);
     }
+
+    [Fact]
+    public void PacketsReadTheSameOnACommaDecimalSystem() => Game.OnCommaDecimalSystem(() =>
+    {
+        OpenStep(0, Game.Packet(320, 240, 30, 120).Replace(",480,640,", ",480.0,640.0,"));
+
+        Assert.True(GameObject.Find("handCenter").transform.localPosition == new Vector3(4, 2, 1));
+    });
 
     [Fact]
     public void CherriesAreTappedIntoTheBasketAndDroppedWithoutCollider()
