@@ -51,6 +51,7 @@ public class mapDrawing : MonoBehaviour
         lineRenderer.startWidth = 0.3f;
         lineRenderer.endWidth = 0.3f;
         drawStartingPos = new Vector3(836.09f, 44.59f, -322.89f);
+        prevPos = drawStartingPos;
         virtualCamPos = GameObject.Find("virtualCam_map").transform.position;
         canvas = GameObject.Find("Canvas").gameObject;
         carStartingPosition = car.transform.position;
@@ -88,8 +89,8 @@ public class mapDrawing : MonoBehaviour
             car.SetActive(true);
             car.transform.position = new Vector3(newX, thumbY, thumbZ);
 
-            // resertMap sets prevPos to the start point, so the first tap after it only seeds the
-            // line.
+            // Start and resertMap set prevPos to the start point, so the first tap after them only
+            // seeds the line.
             if (prevPos == drawStartingPos)
             {
                 prevPos = thumbPoint.transform.position;
