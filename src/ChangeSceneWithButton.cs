@@ -512,8 +512,7 @@ public class ChangeSceneWithButton : MonoBehaviour
         // "Manager" object with that component.
         if (nomeScenaAttuale == "Calibration")
         {
-            float tmp = GameObject.Find("Manager").GetComponent<cameraManagerCalibration>().getTimerCalibration();
-            timerCalibration = tmp;
+            timerCalibration = GameObject.Find("Manager").GetComponent<cameraManagerCalibration>().getTimerCalibration();
         }
 
 

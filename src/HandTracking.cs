@@ -68,7 +68,6 @@ public class HandTracking : MonoBehaviour
             // range; the landmarks come first as 63 values, three per point.
             height = float.Parse(strArray[strArray.Length - 5], CultureInfo.InvariantCulture);
             width = float.Parse(strArray[strArray.Length - 4], CultureInfo.InvariantCulture);
-            var distZ = strArray[strArray.Length - 3];
             thrRefDist = float.Parse(strArray[strArray.Length - 2], CultureInfo.InvariantCulture);
             distanceMaxMinZ = float.Parse(strArray[strArray.Length - 1], CultureInfo.InvariantCulture);
 
@@ -143,8 +142,6 @@ public class HandTracking : MonoBehaviour
                     var startingPos = 0f;
                     if (box != null)
                     {
-                        var startingScale = box.transform.localPosition;
-                        var startingRot = box.transform.localPosition;
                         startingPos = box.transform.localPosition.z;
                     }
 

@@ -75,7 +75,6 @@ public class HandTrackingTrain : MonoBehaviour
 			// Every number is parsed with the invariant culture, whatever the system's separator.
 			height = float.Parse(rescaled_landmark[rescaled_landmark.Length - 5], System.Globalization.CultureInfo.InvariantCulture);
 			width = float.Parse(rescaled_landmark[rescaled_landmark.Length - 4], System.Globalization.CultureInfo.InvariantCulture);
-			string type = rescaled_landmark[rescaled_landmark.Length - 3];
 			thrRefDist = float.Parse(rescaled_landmark[rescaled_landmark.Length - 2], System.Globalization.CultureInfo.InvariantCulture);
 			z = float.Parse(rescaled_landmark[rescaled_landmark.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
 			// The scale grows with frame width: 640 px gives 30, and 1280 px gives 60.
@@ -136,9 +135,6 @@ public class HandTrackingTrain : MonoBehaviour
 
 					if (firstObject != null)
 					{
-						Vector3 firstObjectPosition = firstObject.transform.localPosition;
-						Vector3 firstObjectLocalPosition = firstObject.transform.localPosition;
-
 						zValue1 = firstObject.transform.localPosition.z;
 					}
 

@@ -54,8 +54,7 @@ public class gestureRecognizerTrain : MonoBehaviour
     {
         cameraPos = GameObject.Find("Manager").GetComponent<cameraManagerTraining>().getCameraPos();
 
-        // This local hides the scaleFactor field and is not used afterwards.
-        var scaleFactor = GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getScaleFactor();
+        GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getScaleFactor();
         handPoints = GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getLandmark();
 
         handPointTransforms = new Transform[handPoints.Length];

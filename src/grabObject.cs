@@ -33,7 +33,6 @@ public class grabObject : MonoBehaviour
         // enters, so a tap made after touching still counts.
         if(gesture.Contains("tap") && cameraPos == 3 && other.CompareTag("Cherry")){
             isGrabbed = true;
-            String name = other.gameObject.name;
             grabbedObject = other.gameObject;
         }if(isGrabbed == true && gesture.Contains("NC") && cameraPos == 3 && gameObject.name.Contains("(4)")){
             isGrabbed = false;
@@ -60,20 +59,17 @@ public class grabObject : MonoBehaviour
 
         if(gesture.Contains("chiusa") && cameraPos == 1){
             isGrabbed = true;
-            String name = other.gameObject.name;
             grabbedObject = other.gameObject; 
             return;
         }else if(cameraPos == 2){
             isGrabbed = true;
             anglePS = GameObject.Find("Manager").GetComponent<HandTracking>().getAnglePS();
-            String name = other.gameObject.name;
             grabbedObject = other.gameObject; 
             return;
         }else if (gesture.Contains("tap") && cameraPos == 3){
             if(gameObject.name.Contains("(3)") || gameObject.name.Contains("(4)") || gameObject.name.Contains("(7)") || gameObject.name.Contains("(8)"))
             {
                 isGrabbed = true;
-                String name = other.gameObject.name;
                 grabbedObject = other.gameObject; 
                 return;
             }

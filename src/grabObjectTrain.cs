@@ -47,7 +47,6 @@ public class grabObjectTrain : MonoBehaviour
        
         {
             isGrabbed = true;
-            var grabName = other.gameObject.name;
             grabbedObject = other.gameObject;
 
         }
@@ -91,7 +90,6 @@ public class grabObjectTrain : MonoBehaviour
         if ((gesture.Contains("chiusa") && (cameraPos == 1))) // first carousel
         {
             isGrabbed = true;
-            var grabName = other.gameObject.name;
             grabbedObject = other.gameObject;
         }
 
@@ -109,7 +107,6 @@ public class grabObjectTrain : MonoBehaviour
             
 
             isGrabbed = true;
-            var grabName = other.gameObject.name;
             grabbedObject = other.gameObject;
 
 
@@ -123,7 +120,6 @@ public class grabObjectTrain : MonoBehaviour
                     this.gameObject.name.Contains("(8)"))
             {
                 isGrabbed = true;
-                var grabName = other.gameObject.name;
                 grabbedObject = other.gameObject;
             }
             else

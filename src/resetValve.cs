@@ -20,8 +20,7 @@ public class resetValve : MonoBehaviour
             }
         }
         // If no valve is found, this dereference throws.
-        var a = valveChild.transform.position;
-        startPosValve = a;
+        startPosValve = valveChild.transform.position;
         startingRotation = valveChild.transform.rotation;
     }
 

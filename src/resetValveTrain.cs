@@ -25,8 +25,7 @@ public class resetValveTrain : MonoBehaviour
             }
         }
 
-        Vector3 currentPosition = valveChild.transform.position;
-        startPosValve = currentPosition;
+        startPosValve = valveChild.transform.position;
         startingRotation = valveChild.transform.rotation;
  
     }

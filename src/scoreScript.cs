@@ -265,8 +265,6 @@ public class scoreScript : MonoBehaviour
         eggError = 0;
         cherryError = 0;
 
-        string json = JsonConvert.SerializeObject(scoreData, Formatting.Indented);
-
         SaveScoreData();
         // Set after the write so OnApplicationQuit skips its own save.
         ESCcoroutine = true;
@@ -282,8 +280,6 @@ public class scoreScript : MonoBehaviour
     {
         if (!ESCcoroutine)
         {
-            string json = JsonConvert.SerializeObject(scoreData, Formatting.Indented);
-
             SaveScoreData();
         }
     }

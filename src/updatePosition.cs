@@ -184,16 +184,12 @@ public class updatePosition : MonoBehaviour
                 frecciaObject.transform.localRotation = Quaternion.Euler(-90f, 90f, 180f);
             }
 
-            float PSdx = PSDxThr;
-
             //stabiliamo quale mano deve versare il latte
-            float PSsx = PSSxThr;
-
             // Tilting above PSDxThr fills and tilting below PSSxThr empties; between the two
             // nothing happens. frameCounter counts only frames that can fill an empty bottle or
             // empty a full one, and resets when either completes, so separate tilts the same way
             // add up.
-            if (anglePS > PSdx)
+            if (anglePS > PSDxThr)
             {
                 //timer versamento
                 if (!bottleFilled) frameCounter++;
@@ -223,7 +219,7 @@ public class updatePosition : MonoBehaviour
                 Quaternion newRotation = Quaternion.Euler(0f, 0f, transform.localRotation.z - angleDifference - 90f); //fatto il meno per invertire l'angolo
                 transform.localRotation = newRotation;
             }
-            else if (anglePS < PSsx)
+            else if (anglePS < PSSxThr)
             {
                 //gestione timer
                 if (bottleFilled) frameCounter++;
