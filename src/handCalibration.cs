@@ -176,8 +176,8 @@ public class handCalibration : MonoBehaviour
                 // Scaling grows with frame width: 1280 px gives 60, so coordinates are divided by
                 // 60 and offsetx is 1280/120 - 4 ≈ 6.67.
                 scaling = 30 * width / 640;//calcolo in base alla larghezza dello schermo
-                offsetx = (float)(width / (2*scaling) - 4);//4
-                offsety = (float)(height / (2 * scaling) - 2);//2
+                offsetx = width / (2*scaling) - 4;//4
+                offsety = height / (2 * scaling) - 2;//2
 
                 // Depth moves points along z and also shifts x and y by a half and a quarter of
                 // this offset.

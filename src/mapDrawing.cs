@@ -53,7 +53,7 @@ public class mapDrawing : MonoBehaviour
         drawStartingPos = new Vector3(836.09f, 44.59f, -322.89f);
         prevPos = drawStartingPos;
         virtualCamPos = GameObject.Find("virtualCam_map").transform.position;
-        canvas = GameObject.Find("Canvas").gameObject;
+        canvas = GameObject.Find("Canvas");
         carStartingPosition = car.transform.position;
 
         popupMap = canvas.transform.Find("popupMap");

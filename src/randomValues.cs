@@ -51,6 +51,6 @@ public class randomValues : MonoBehaviour
 
     public int getMaxScore(int index)
     {
-        return System.Convert.ToInt32(maxScore[index]);
+        return maxScore[index];
     }
 }

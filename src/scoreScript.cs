@@ -307,7 +307,7 @@ public class scoreScript : MonoBehaviour
         }
 
         //Aggiorna tabella
-        scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/OrderTabella/scoreRiepilogo")?.gameObject;
+        scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/OrderTabella/scoreRiepilogo");
         if (scoreObj != null)
         {
             // Ottieni il componente TextMeshPro
@@ -331,33 +331,33 @@ public class scoreScript : MonoBehaviour
     public void UpdateScoreBoard(string name)
     {
         if (name.Contains("orderNum")){
-            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/OrderTabella/Riepilogo/numOrderRiepilogo")?.gameObject;
+            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/OrderTabella/Riepilogo/numOrderRiepilogo");
             numObj = actOrder;
         }
         else if (name.Contains("egg"))
         {
-            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoEggs/EggsNum")?.gameObject;
+            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoEggs/EggsNum");
             numObj = egg;
-            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoEggs/totEgg")?.gameObject;
+            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoEggs/totEgg");
             maxNum = eggMax;
         }
         else if (name.Contains("milk"))
         {
-            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMilk/MilkNum")?.gameObject;
+            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMilk/MilkNum");
             numObj = milk;
-            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMilk/totMilk")?.gameObject;
+            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMilk/totMilk");
             maxNum = milkMax;
         }
         else if (name.Contains("cherry"))
         {
-            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoCherry/CherryNum")?.gameObject;
+            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoCherry/CherryNum");
             numObj = cherry;
-            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoCherry/totCherry")?.gameObject;
+            scoreMax = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoCherry/totCherry");
             maxNum = cherryMax;
         }
         else if (name.Contains("map"))
         {
-            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMap/isDelivered")?.gameObject;
+            scoreObj = GameObject.Find("virtualCam_start/TabellaRiepilogo/riepilogoMap/isDelivered");
             isDel = isDelivered;
         }
 
