@@ -401,10 +401,10 @@ public class ChangeSceneWithButton : MonoBehaviour
     public object GetCalibrValue(string getValue)
     {
         //leggi intero percorso directory
-        string jsonCalibrFile = GetConfigValue("jsonCalibrationPath").ToString();
+        string jsonCalibrFolder = GetConfigValue("jsonCalibrationPath").ToString();
         // The calibration JSON is expected in the folder stored as jsonCalibrationPath.
-        string jsonCalibratioName = "json_calibration.json";
-        string fullPath = Path.Combine(jsonCalibrFile, jsonCalibratioName);
+        string jsonCalibrationName = "json_calibration.json";
+        string fullPath = Path.Combine(jsonCalibrFolder, jsonCalibrationName);
 
         try
         {

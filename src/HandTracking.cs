@@ -138,15 +138,15 @@ public class HandTracking : MonoBehaviour
                 // counts as 0.
                 if (GameObject.Find("Manager").GetComponent<cameraManager>().getCameraPos() == 5 && gesture.Contains("tap"))
                 {
-                    var box = GameObject.Find("pickup_red");
-                    var startingPos = 0f;
-                    if (box != null)
+                    var pickup = GameObject.Find("pickup_red");
+                    var pickupZ = 0f;
+                    if (pickup != null)
                     {
-                        startingPos = box.transform.localPosition.z;
+                        pickupZ = pickup.transform.localPosition.z;
                     }
 
-                    float offsetz = startingPos - posIndex.z;
-                    z += offsetz;
+                    float diff = pickupZ - posIndex.z;
+                    z += diff;
                 }
 
                 handPoints[i].SetActive(true);
@@ -193,8 +193,8 @@ public class HandTracking : MonoBehaviour
     float CalcolaAngoloPS()
     {
         Vector3 posWrist = handPoints[0].transform.localPosition;
-        Vector3 posMiddleMCP = handPoints[12].transform.localPosition;
-        Vector3 vectorPS = posWrist - posMiddleMCP;
+        Vector3 posMiddleTip = handPoints[12].transform.localPosition;
+        Vector3 vectorPS = posWrist - posMiddleTip;
         float angolo = Mathf.Atan2(vectorPS.y, vectorPS.x) * Mathf.Rad2Deg + 180;
         if (angolo >= 270 && angolo <= 360)
         {
@@ -243,13 +243,13 @@ public class HandTracking : MonoBehaviour
     float CalcolaAngoloFE()
     {
         Vector3 posWrist = handPoints[0].transform.localPosition;
-        Vector3 posMiddleMCP = handPoints[12].transform.localPosition;
-        float distangle = Vector3.Distance(posWrist, posMiddleMCP);
+        Vector3 posMiddleTip = handPoints[12].transform.localPosition;
+        float distangle = Vector3.Distance(posWrist, posMiddleTip);
 
-        float a = Mathf.Asin((posMiddleMCP - posWrist).y / distangle) * Mathf.Rad2Deg;
+        float a = Mathf.Asin((posMiddleTip - posWrist).y / distangle) * Mathf.Rad2Deg;
 
 
-        if (posWrist.x > posMiddleMCP.x)
+        if (posWrist.x > posMiddleTip.x)
         {
             a = a - (90);
 

@@ -60,7 +60,7 @@ public class HandTrackingTrain : MonoBehaviour
 	{
 		string data = udpReceive.data;
 
-		string[] rescaled_landmark = null;
+		string[] strArray = null;
 		float z = 0;
 
 		// The expected format is bracketed and comma-separated: 21×3 coordinates first, then
@@ -70,13 +70,13 @@ public class HandTrackingTrain : MonoBehaviour
 
 			data = data.Remove(0, 1);
 			data = data.Remove(data.Length - 1, 1);
-			rescaled_landmark = data.Split(',');
+			strArray = data.Split(',');
 
 			// Every number is parsed with the invariant culture, whatever the system's separator.
-			height = float.Parse(rescaled_landmark[rescaled_landmark.Length - 5], System.Globalization.CultureInfo.InvariantCulture);
-			width = float.Parse(rescaled_landmark[rescaled_landmark.Length - 4], System.Globalization.CultureInfo.InvariantCulture);
-			thrRefDist = float.Parse(rescaled_landmark[rescaled_landmark.Length - 2], System.Globalization.CultureInfo.InvariantCulture);
-			z = float.Parse(rescaled_landmark[rescaled_landmark.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
+			height = float.Parse(strArray[strArray.Length - 5], System.Globalization.CultureInfo.InvariantCulture);
+			width = float.Parse(strArray[strArray.Length - 4], System.Globalization.CultureInfo.InvariantCulture);
+			thrRefDist = float.Parse(strArray[strArray.Length - 2], System.Globalization.CultureInfo.InvariantCulture);
+			z = float.Parse(strArray[strArray.Length - 1], System.Globalization.CultureInfo.InvariantCulture);
 			// The scale grows with frame width: 640 px gives 30, and 1280 px gives 60.
 			scaling = 30 * width/640;
 			offsetx = width / (2 * scaling) - 4;
@@ -98,12 +98,12 @@ public class HandTrackingTrain : MonoBehaviour
 		{
 			gesture = GameObject.Find("Manager").GetComponent<gestureRecognizerTrain>().getGesture();
 			// Landmark 5's depth is taken before the loop, so points 0 to 4 use this frame's value.
-			posIndex.z = (float)Math.Round(float.Parse(rescaled_landmark[17], System.Globalization.CultureInfo.InvariantCulture), 2) / scaling + offsetz;
+			posIndex.z = (float)Math.Round(float.Parse(strArray[17], System.Globalization.CultureInfo.InvariantCulture), 2) / scaling + offsetz;
 			for (int i = 0; i < 21; i++) //manage landmarks -> do all the stuff needed
 			{
-				float x_bar = float.Parse(rescaled_landmark[i * 3], System.Globalization.CultureInfo.InvariantCulture);
-				float y_bar = float.Parse(rescaled_landmark[i * 3 + 1], System.Globalization.CultureInfo.InvariantCulture);
-				float z_bar = float.Parse(rescaled_landmark[i * 3 + 2], System.Globalization.CultureInfo.InvariantCulture);
+				float x_bar = float.Parse(strArray[i * 3], System.Globalization.CultureInfo.InvariantCulture);
+				float y_bar = float.Parse(strArray[i * 3 + 1], System.Globalization.CultureInfo.InvariantCulture);
+				float z_bar = float.Parse(strArray[i * 3 + 2], System.Globalization.CultureInfo.InvariantCulture);
 
 				x_bar = (float)Math.Round(x_bar, 2);
 				y_bar = (float)Math.Round(y_bar, 2);
@@ -129,17 +129,17 @@ public class HandTrackingTrain : MonoBehaviour
 				// lines up with pickup_red's z depth (0 if that object is absent).
 				if(GameObject.Find("Manager").GetComponent<cameraManagerTraining>().getCameraPos() == 5 && gesture.Contains("tap"))
 				{
-					GameObject firstObject = GameObject.Find("pickup_red");
+					GameObject pickup = GameObject.Find("pickup_red");
 
-					float zValue1 = 0.0f;
+					float pickupZ = 0.0f;
 
-					if (firstObject != null)
+					if (pickup != null)
 					{
-						zValue1 = firstObject.transform.localPosition.z;
+						pickupZ = pickup.transform.localPosition.z;
 					}
 
 
-					var diff = zValue1 - posIndex.z;
+					var diff = pickupZ - posIndex.z;
 
 					z_bar = z_bar + diff;
 				}
@@ -192,8 +192,8 @@ public class HandTrackingTrain : MonoBehaviour
 	private float CalcolaAngoloPS()
 	{
 		Vector3 wristPosition = handPoints[0].transform.localPosition;
-		Vector3 indexFingerPosition = handPoints[12].transform.localPosition;
-		Vector3 vectorDifference = wristPosition - indexFingerPosition;
+		Vector3 middleFingerPosition = handPoints[12].transform.localPosition;
+		Vector3 vectorDifference = wristPosition - middleFingerPosition;
 		float angleInRadians = Mathf.Atan2(vectorDifference.y, vectorDifference.x);
 		float angleInDegrees = angleInRadians * Mathf.Rad2Deg + 180;
 
@@ -241,13 +241,13 @@ public class HandTrackingTrain : MonoBehaviour
 
 	private float CalcolaAngoloFE()
 	{
-		Vector3 warPosition = handPoints[0].transform.localPosition;
+		Vector3 wristPosition = handPoints[0].transform.localPosition;
 		Vector3 middleFingerPosition = handPoints[12].transform.localPosition;
 
-		float distance_WMF = Vector3.Distance(warPosition, middleFingerPosition);
+		float distance_WMF = Vector3.Distance(wristPosition, middleFingerPosition);
 
-		float angleInDegrees = Mathf.Asin((middleFingerPosition - warPosition).y / distance_WMF) * Mathf.Rad2Deg;
-		if (warPosition.x > middleFingerPosition.x)
+		float angleInDegrees = Mathf.Asin((middleFingerPosition - wristPosition).y / distance_WMF) * Mathf.Rad2Deg;
+		if (wristPosition.x > middleFingerPosition.x)
 		{
 			angleInDegrees -= 90;
 			return angleInDegrees;

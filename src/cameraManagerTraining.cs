@@ -184,8 +184,8 @@ public class cameraManagerTraining : MonoBehaviour
             else
             {
                 TextMeshProUGUI gestureText = textGesture.GetComponentInChildren<TextMeshProUGUI>();
-                var getPS = GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getAnglePS();
-                gesture = (Mathf.FloorToInt(getPS)).ToString();
+                var angle = GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getAnglePS();
+                gesture = (Mathf.FloorToInt(angle)).ToString();
                 gestureText.text = "Gesture: " + gesture + "°";
 
             }

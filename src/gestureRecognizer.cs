@@ -86,7 +86,7 @@ public class gestureRecognizer : MonoBehaviour
         float thu_rin = Vector3.Distance(thumb, ring);
         float thu_pin = Vector3.Distance(thumb, pinky);
         float ind_mid = Vector3.Distance(index, middle);
-        float dist_9_0 = Vector3.Distance(middle, wrist);
+        float distanceHand = Vector3.Distance(middle, wrist);
 
 
 
@@ -95,7 +95,7 @@ public class gestureRecognizer : MonoBehaviour
             if (cameraPos == 1)
             {
                 
-                if(dist_9_0 < openThr)
+                if(distanceHand < openThr)
                     { gesture = "chiusa"; }
                 else 
                     {gesture = "aperta";}

@@ -74,19 +74,19 @@ public class gestureRecognizerTrain : MonoBehaviour
 
         // find distance between fingertips
 
-        Vector3 v1 = lmList[4];  //thumb fingertip
-        Vector3 v2 = lmList[8];  //index fingertip
-        Vector3 v3 = lmList[12];  //middle fingertip
-        Vector3 v4 = lmList[16];  //ring fingertip
-        Vector3 v5 = lmList[20];  //pinky fingertip
-        Vector3 v0 = lmList[0];  //base of hand
+        Vector3 thumb = lmList[4];  //thumb fingertip
+        Vector3 index = lmList[8];  //index fingertip
+        Vector3 middle = lmList[12];  //middle fingertip
+        Vector3 ring = lmList[16];  //ring fingertip
+        Vector3 pinky = lmList[20];  //pinky fingertip
+        Vector3 wrist = lmList[0];  //base of hand
 
-        float distanceFingers_12_84 = Vector3.Distance(v1, v2);
-        float distanceFingers_12_124 = Vector3.Distance(v1, v3);
-        float distanceFingers_12_164 = Vector3.Distance(v1, v4);
-        float distanceFingers_12_204 = Vector3.Distance(v1, v5);
-        float distanceFingers_85_125 = Vector3.Distance(v2, v3);
-        float distanceHand = Vector3.Distance(v3, v0);
+        float thu_ind = Vector3.Distance(thumb, index);
+        float thu_mid = Vector3.Distance(thumb, middle);
+        float thu_rin = Vector3.Distance(thumb, ring);
+        float thu_pin = Vector3.Distance(thumb, pinky);
+        float ind_mid = Vector3.Distance(index, middle);
+        float distanceHand = Vector3.Distance(middle, wrist);
 
         if (cameraPos == 1)
         {
@@ -108,7 +108,7 @@ public class gestureRecognizerTrain : MonoBehaviour
             // A tap is a thumb-to-index distance under the tap threshold. The gesture drops to "-"
             // only after more than 10 frames in a row without a tap, which smooths out brief
             // tracking gaps.
-            if (distanceFingers_12_84 < tapThr)
+            if (thu_ind < tapThr)
             {
                 gesture = "tap";
                 tapCounter = 0;

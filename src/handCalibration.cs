@@ -531,13 +531,13 @@ public class handCalibration : MonoBehaviour
     public void saveJsonDistance(string taskName)
     {
         UnityEngine.Debug.Log("save Name json dataStruct: " + taskName);
-        string GOIfilepath = GameObject.Find("Manager").GetComponent<ChangeSceneWithButton>().GetConfigValue("jsonCalibrationPath").ToString();
+        string jsonCalibrationPath = GameObject.Find("Manager").GetComponent<ChangeSceneWithButton>().GetConfigValue("jsonCalibrationPath").ToString();
 
 
         if (taskName == "open")
         {
 
-            listJsonPath = IOPath.Combine(GOIfilepath, "jsonOpen.json");
+            listJsonPath = IOPath.Combine(jsonCalibrationPath, "jsonOpen.json");
             // The list is referenced, not copied; the later Sort in the caller runs after
             // serialisation, so the file is unsorted.
             listJson.data = openList;
@@ -545,13 +545,13 @@ public class handCalibration : MonoBehaviour
         else if (taskName == "tap")
         {
 
-            listJsonPath = IOPath.Combine(GOIfilepath, "jsonTap.json");
+            listJsonPath = IOPath.Combine(jsonCalibrationPath, "jsonTap.json");
             listJson.data = tapList;
         }
         else if (taskName == "PS")
         {
 
-            listJsonPath = IOPath.Combine(GOIfilepath, "jsonPS.json");
+            listJsonPath = IOPath.Combine(jsonCalibrationPath, "jsonPS.json");
             listJson.data = PSList;
 
         }
@@ -566,10 +566,10 @@ public class handCalibration : MonoBehaviour
         }
         try
         {
-            string jsonStringgg = JsonConvert.SerializeObject(listJson, Formatting.Indented);
+            string jsonString = JsonConvert.SerializeObject(listJson, Formatting.Indented);
 
             // An unknown task name writes the new empty dataStruct to the previous path.
-            File.WriteAllText(listJsonPath, jsonStringgg);
+            File.WriteAllText(listJsonPath, jsonString);
             Debug.Log("Salvataggio dei dati JSON, in handCalibration ");
 
 

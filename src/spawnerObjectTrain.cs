@@ -34,19 +34,19 @@ public class spawnerObjectTrain : MonoBehaviour
         {
             // The egg start and chest position depend on the hand. With the left hand, the chest
             // is moved to the opposite side of the egg.
-            Vector3 firstPosition = new Vector3(-203, 2, -212.4f);
-            eggPositions.Add(firstPosition);
+            Vector3 eggPosition = new Vector3(-203, 2, -212.4f);
+            eggPositions.Add(eggPosition);
         }
         else
         {
             print("mano sinistra");
-            Vector3 firstPosition = new Vector3(-203, 2, -221);
+            Vector3 eggPosition = new Vector3(-203, 2, -221);
             eggChest.transform.position = new Vector3(-203.16f, 2, -210.72f);
-            eggPositions.Add(firstPosition);
+            eggPositions.Add(eggPosition);
         }
         //cherry
-        Vector3 secondPosition = new Vector3(20.76f, 34.5f, 22.35f);
-        cherryPositions.Add(secondPosition);
+        Vector3 cherryPosition = new Vector3(20.76f, 34.5f, 22.35f);
+        cherryPositions.Add(cherryPosition);
 
         isChecking = false;
     }

@@ -22,12 +22,12 @@ public class startPythonScript : MonoBehaviour
         {
             
 
-            string pythonScritFile = Path.Combine(Application.dataPath, "main.py");
+            string pythonScriptFile = Path.Combine(Application.dataPath, "main.py");
 
             System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo
             {
                 FileName = "python", // Modifica se l'eseguibile di Python è diverso
-                Arguments = "\"" + pythonScritFile + "\"", // Modifica con il nome dello script Python
+                Arguments = "\"" + pythonScriptFile + "\"", // Modifica con il nome dello script Python
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 CreateNoWindow = true

@@ -84,11 +84,11 @@ public class updatePosition : MonoBehaviour
             // counter must stay below the list size.
             for (int i = 0; i < 25; i++)
             {
-                GameObject pippo = GameObject.Find("BottleFull (" + i + ")");
-                if (pippo != null)
+                GameObject bottle = GameObject.Find("BottleFull (" + i + ")");
+                if (bottle != null)
                 {
-                    pippo.SetActive(false);
-                    BottleCompleted.Add(pippo);
+                    bottle.SetActive(false);
+                    BottleCompleted.Add(bottle);
                 }
             }
         }
