@@ -57,7 +57,6 @@ public class gestureRecognizer : MonoBehaviour
     {
         cameraPos = GameObject.Find("Manager").GetComponent<cameraManager>().getCameraPos();
         
-        GameObject.Find("Manager").GetComponent<HandTracking>().getScaleFactor();
         handPoints = GameObject.Find("Manager").GetComponent<HandTracking>().getLandmark();
         handPointTransforms = new Transform[handPoints.Length];
 

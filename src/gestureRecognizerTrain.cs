@@ -54,7 +54,6 @@ public class gestureRecognizerTrain : MonoBehaviour
     {
         cameraPos = GameObject.Find("Manager").GetComponent<cameraManagerTraining>().getCameraPos();
 
-        GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getScaleFactor();
         handPoints = GameObject.Find("Manager").GetComponent<HandTrackingTrain>().getLandmark();
 
         handPointTransforms = new Transform[handPoints.Length];
